@@ -1,0 +1,32 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace VcdOpenApiClient.DataTransferObjects;
+
+[JsonConverter(typeof(StringEnumConverter))]
+public enum UploadSpecChecksumAlgo
+{
+    Sha1,
+    Sha256,
+    Sha512
+}
+
+/// <summary>
+/// Announces an upload. A missing file name fails serialization because the property is marked
+/// Always.
+/// </summary>
+public class UploadSpec
+{
+   [JsonProperty("fileName", Required = Required.Always)]
+   public string? FileName { get; set; }
+
+   [JsonProperty("size", Required = Required.Always)]
+   public long Size { get; set; }
+
+   [JsonProperty("checksum", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
+   public string? Checksum { get; set; }
+
+   [JsonProperty("checksumAlgo", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
+   [JsonConverter(typeof(StringEnumConverter))]
+   public UploadSpecChecksumAlgo? ChecksumAlgo { get; set; } = UploadSpecChecksumAlgo.Sha1;
+}

@@ -1,0 +1,77 @@
+using MineFen.DTO;
+
+namespace QualeMex.Models
+{
+    /// <summary>
+    /// Equality uses OrgId only, while the hash uses OrgName.
+    /// </summary>
+    internal class VcdOrgModel
+    {
+        public string OrgName { get; set; }
+        public string OrgId { get; set; }
+
+        public static implicit operator OrgInfo(VcdOrgModel orgModel)
+        {
+            return new OrgInfo
+            {
+                OrgName = orgModel.OrgName,
+                OrgId = orgModel.OrgId,
+            };
+        }
+
+        public override string ToString()
+        {
+            return $"OrgName: {OrgName}, OrgId: {OrgId}";
+        }
+
+        public override bool Equals(object? obj)
+        {
+            if (ReferenceEquals(null, obj))
+            {
+                return false;
+            }
+
+            if (ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+
+            if (obj.GetType() != GetType())
+            {
+                return false;
+            }
+
+            return IsEqual((VcdOrgModel)obj);
+        }
+
+        public bool Equals(VcdOrgModel? other)
+        {
+            if (ReferenceEquals(null, other))
+            {
+                return false;
+            }
+
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+
+            return IsEqual(other);
+        }
+
+        private bool IsEqual(VcdOrgModel? other)
+        {
+            // Two models with the same OrgId but different OrgName compare equal yet hash
+            // differently, so dictionary lookups may miss; keep Equals and GetHashCode on the same
+            // field when changing either.
+            return string.Equals(OrgId, other.OrgId);
+        }
+
+        public override int GetHashCode()
+        {
+            // A null OrgName falls back to the reference hash, so such keys only match the same
+            // instance.
+            return OrgName?.GetHashCode() ?? base.GetHashCode();
+        }
+    }
+}
