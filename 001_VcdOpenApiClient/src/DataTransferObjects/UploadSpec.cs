@@ -1,13 +1,22 @@
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 namespace VcdOpenApiClient.DataTransferObjects;
 
+/// <summary>
+/// Checksum algorithms for an upload spec; EnumMember sets the lowercase wire names.
+/// </summary>
 [JsonConverter(typeof(StringEnumConverter))]
 public enum UploadSpecChecksumAlgo
 {
+    [EnumMember(Value = "sha1")]
     Sha1,
+
+    [EnumMember(Value = "sha256")]
     Sha256,
+
+    [EnumMember(Value = "sha512")]
     Sha512
 }
 
