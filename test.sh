@@ -5,4 +5,5 @@ set -euo pipefail
 cd "$(dirname "$0")"
 SSL_CERT_FILE="$(bash stubs/make-cert.sh)"
 export SSL_CERT_FILE
-dotnet test QualeMex.slnx
+dotnet build QualeMex.slnx
+dotnet test QualeMex.slnx --no-build

@@ -47,7 +47,7 @@ namespace QualeMex
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnDispatcherUnhandledException);
 
             m_container.Singleton<IWindowManager, WindowManager>();
-            m_container.Singleton<IEventAggregator, EventAggregator>();
+            m_container.Singleton<IEventAggregator, Caliburn.Micro.EventAggregator>();
 
             m_container.Singleton<IZcmApiClient, ZcmApiClient.Implementation.ZcmApiClient>();
             m_container.Singleton<IVcdApiClient, VcdApiClient>();

@@ -21,7 +21,9 @@ public static class StandInHost
     {
         var certFile = Environment.GetEnvironmentVariable("SSL_CERT_FILE")
             ?? throw new InvalidOperationException("SSL_CERT_FILE must name the stand-ins' certificate");
-        return X509Certificate2.CreateFromPemFile(certFile, Path.ChangeExtension(certFile, ".key"));
+        using var pem = X509Certificate2.CreateFromPemFile(certFile, Path.ChangeExtension(certFile, ".key"));
+        // TLS on Windows needs the key loaded from PKCS#12 rather than the PEM's ephemeral one.
+        return X509CertificateLoader.LoadPkcs12(pem.Export(X509ContentType.Pkcs12), null);
     }
 
     public static async Task<WebApplication> StartAsync(X509Certificate2 certificate, IEnumerable<int> ports, Action<WebApplication> map)

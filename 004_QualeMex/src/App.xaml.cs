@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace QualeMex
+{
+    public partial class App : Application
+    {
+    }
+}
