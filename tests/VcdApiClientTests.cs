@@ -14,12 +14,17 @@ public class VcdApiClientTests
     private static readonly UiPluginMetadata Plugin = new("Ixdavan plugin", UiPluginMetadata.IXDAVAN_VENDOR, "ZVMs of the tenant",
         "1.0.0", "Proprietary", "https://ixdavan.example", true, true, true);
 
-    private static IVcdApiClient SignIn(WebApplication vcd, string userName = "administrator", string? password = null)
+    /// <summary>
+    /// Signs in with the provider user's name without its "@system" suffix, as a user types it.
+    /// </summary>
+    private static IVcdApiClient SignIn(WebApplication vcd, string? password = null)
     {
         IVcdApiClient client = new VcdApiClient();
         client.Login(new VcdOpenApiConnectionSettings
         {
-            Host = $"127.0.0.1:{vcd.Port()}", UserName = userName, Password = password ?? StandIns.Vcd.ProviderPassword,
+            Host = $"127.0.0.1:{vcd.Port()}",
+            UserName = StandIns.Vcd.ProviderUser.Replace("@system", ""),
+            Password = password ?? StandIns.Vcd.ProviderPassword,
         });
         return client;
     }
@@ -39,7 +44,7 @@ public class VcdApiClientTests
     [Fact]
     public async Task LoginNegotiatesTheVersionAndSignsInWithTheSystemSuffix()
     {
-        await using var vcd = await StandIns.StartVcd(StandIns.Vcd);
+        await using var vcd = await StandIns.StartVcd(WithVersions("32.0", "33.0", "36.0"));
 
         var client = SignIn(vcd);
 
