@@ -229,7 +229,7 @@ public class VcdStandIn(VcdSettings settings, StandInData data)
             }
         });
 
-        app.MapGet("/cloudapi/extensions/ui/{id}", (string id) => WithPlugin(id, plugin => Results.Json(plugin.Fields)));
+        app.MapGet("/cloudapi/extensions/ui/{id}", (string id) => WithPlugin(id, plugin => Results.Json(plugin.Fields.DeepClone())));
 
         app.MapPut("/cloudapi/extensions/ui/{id}", (string id, JsonObject body) => WithPlugin(id, plugin =>
         {
@@ -239,7 +239,7 @@ public class VcdStandIn(VcdSettings settings, StandInData data)
                 fields[serverField] = plugin.Fields[serverField]?.DeepClone();
             }
             plugin.Fields = fields;
-            return Results.Json(fields);
+            return Results.Json(fields.DeepClone());
         }));
 
         app.MapDelete("/cloudapi/extensions/ui/{id}", (string id) => WithPlugin(id, plugin =>
