@@ -22,10 +22,10 @@ internal static class StandIns
 
     public static ZcmSettings Zcm => Settings.GetSection("Zcm").Get<ZcmSettings>()!;
 
-    public static Task<WebApplication> StartVcd(VcdSettings settings)
+    public static Task<WebApplication> StartVcd(VcdSettings settings, X509Certificate2? certificate = null)
     {
         settings.UploadFolder = Path.Combine(Path.GetTempPath(), $"vcd-uploads-{Guid.NewGuid()}");
-        return StandInHost.StartAsync(Certificate, [0], new VcdStandIn(settings, Data).Map);
+        return StandInHost.StartAsync(certificate ?? Certificate, [0], new VcdStandIn(settings, Data).Map);
     }
 
     public static Task<WebApplication> StartZcm(ZcmSettings settings) =>

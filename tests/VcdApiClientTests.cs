@@ -1,10 +1,15 @@
+using System.Net;
 using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
+using RestSharp;
 using StandInServers;
 using VcdOpenApiClient;
 using VcdOpenApiClient.Authentication;
 using VcdOpenApiClient.DataTransferObjects;
 using VcdOpenApiClient.DataTransferObjects.VcdExtension;
+using VcdOpenApiClient.Implementation;
 using Xunit;
 
 namespace QualeMex.Tests;
@@ -20,14 +25,16 @@ public class VcdApiClientTests
     private static IVcdApiClient SignIn(WebApplication vcd, string? password = null)
     {
         IVcdApiClient client = new VcdApiClient();
-        client.Login(new VcdOpenApiConnectionSettings
-        {
-            Host = $"127.0.0.1:{vcd.Port()}",
-            UserName = StandIns.Vcd.ProviderUser.Replace("@system", ""),
-            Password = password ?? StandIns.Vcd.ProviderPassword,
-        });
+        client.Login(Settings(vcd, password));
         return client;
     }
+
+    private static VcdOpenApiConnectionSettings Settings(WebApplication vcd, string? password = null) => new()
+    {
+        Host = $"127.0.0.1:{vcd.Port()}",
+        UserName = StandIns.Vcd.ProviderUser.Replace("@system", ""),
+        Password = password ?? StandIns.Vcd.ProviderPassword,
+    };
 
     private static VcdSettings WithVersions(params string[] versions)
     {
@@ -59,6 +66,30 @@ public class VcdApiClientTests
         await using var vcd = await StandIns.StartVcd(StandIns.Vcd);
 
         Assert.Throws<AuthenticationException>(() => SignIn(vcd, password: "wrong"));
+    }
+
+    [Fact]
+    public async Task LoginRefusesAServerWhoseCertificateIsNotTrusted()
+    {
+        await using var trusted = await StandIns.StartVcd(StandIns.Vcd);
+        SignIn(trusted);
+        using var key = RSA.Create(2048);
+        using var certificate = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+        await using var untrusted = await StandIns.StartVcd(StandIns.Vcd, certificate);
+
+        Assert.Throws<Exception>(() => SignIn(untrusted));
+    }
+
+    [Fact]
+    public async Task AGetThatIgnoresErrorsReturnsTheFailedResponse()
+    {
+        await using var vcd = await StandIns.StartVcd(StandIns.Vcd);
+        var client = new VcdOpenApiXmlRestClient($"https://127.0.0.1:{vcd.Port()}", new VcdAuthenticator(Settings(vcd)));
+        client.SetApiVersion(new Version(33, 0));
+
+        Assert.Equal(HttpStatusCode.NotFound, client.Get<object>(new RestRequest("cloudapi/extensions/ui/unknown"), true).StatusCode);
+        Assert.Throws<InvalidOperationException>(() => client.Get<object>(new RestRequest("cloudapi/extensions/ui/unknown")));
     }
 
     [Fact]

@@ -262,8 +262,7 @@ public class VcdApiClient : IVcdApiClient
 
         try
         {
-            // ignoreErrors is passed through, but ExecuteRequest still throws on any unsuccessful
-            // status.
+            // ignoreErrors returns an unsuccessful response, which ValidateResponse then rejects.
             var restResponse = _vcdOpenApiXmlRestClient!.Get<VcdSupportedVersionsType>(restRequest, true);
 
             ValidateResponse(restResponse);

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Serialization;
 using RestSharp;
 using RestSharp.Serializers.NewtonsoftJson;
 using System.Net;
+using System.Net.Security;
 using VcdOpenApiClient.Authentication;
 using VcdOpenApiClient.Implementation;
 
@@ -19,8 +20,9 @@ namespace VcdOpenApiClient
 
         protected override void ConfigureRestClient(IRestClient restClient)
         {
-            // This is required in the lab since SSL certificates are self signed.
-            ServicePointManager.ServerCertificateValidationCallback += delegate { return true; };
+            // Accepts a certificate only when there are no policy errors; a lab's self-signed
+            // certificate must be trusted on the machine.
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
             var jsonSerializerSettings = new JsonSerializerSettings
             {

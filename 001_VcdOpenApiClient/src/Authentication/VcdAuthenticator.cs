@@ -99,7 +99,7 @@ namespace VcdOpenApiClient.Authentication
 
         /// <summary>
         /// Every failed response ends in an AuthenticationException, which is what makes
-        /// Authenticate retry. A successful response with no token header is not rejected here.
+        /// Authenticate retry. So does a successful response with no token header.
         /// </summary>
         private static void ValidateLoginResponse(IRestResponse response, Parameter responseTokenHeader)
         {
@@ -129,6 +129,12 @@ namespace VcdOpenApiClient.Authentication
 
                 throw new AuthenticationException(
                     $"Failed to login. The server refuses to fulfill the request, error code: {response.StatusCode}.");
+            }
+
+            if (responseTokenHeader?.Value == null)
+            {
+                throw new AuthenticationException(
+                    "Unexpected error occurred. Please verify VCD IP, credentials and that connectivity to VCD is possible");
             }
         }
     }

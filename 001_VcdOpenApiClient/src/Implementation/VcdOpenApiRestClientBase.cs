@@ -79,14 +79,14 @@ public abstract class VcdOpenApiRestClientBase : IVcdOpenApiRestClient, IDisposa
         var response = requestFunc.Invoke();
 
         // A 401 triggers one re-authentication and one retry. A second 401 is thrown like any
-        // other failure.
+        // other failure, unless ignoreErrors hands the failed response back to the caller.
         if (response.StatusCode == HttpStatusCode.Unauthorized)
         {
             _vcdOpenApiAuthenticator.Authenticate();
             response = requestFunc.Invoke();
         }
 
-        if (!response.IsSuccessful)
+        if (!response.IsSuccessful && !ignoreErrors)
         {
             _logger.Error($"An error occued while executing request. StatusDescription = {response.StatusDescription}. Content = {response.Content}.");
             throw new InvalidOperationException(response.StatusDescription);

@@ -1,6 +1,7 @@
 using RestSharp;
 using RestSharp.Serialization.Xml;
 using System.Net;
+using System.Net.Security;
 using VcdOpenApiClient.Authentication;
 
 namespace VcdOpenApiClient.Implementation
@@ -16,8 +17,9 @@ namespace VcdOpenApiClient.Implementation
 
         protected override void ConfigureRestClient(IRestClient restClient)
         {
-            // This is required in the lab since SSL certificates are self signed.
-            ServicePointManager.ServerCertificateValidationCallback += delegate { return true; };
+            // Accepts a certificate only when there are no policy errors; a lab's self-signed
+            // certificate must be trusted on the machine.
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
             restClient.UseDotNetXmlSerializer();
         }
