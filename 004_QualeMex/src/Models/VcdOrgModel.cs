@@ -3,7 +3,7 @@ using MineFen.DTO;
 namespace QualeMex.Models
 {
     /// <summary>
-    /// Equality uses OrgId only, while the hash uses OrgName.
+    /// Equality and the hash use OrgId only.
     /// </summary>
     internal class VcdOrgModel
     {
@@ -61,17 +61,14 @@ namespace QualeMex.Models
 
         private bool IsEqual(VcdOrgModel? other)
         {
-            // Two models with the same OrgId but different OrgName compare equal yet hash
-            // differently, so dictionary lookups may miss; keep Equals and GetHashCode on the same
-            // field when changing either.
+            // Keep Equals and GetHashCode on the same field when changing either.
             return string.Equals(OrgId, other.OrgId);
         }
 
         public override int GetHashCode()
         {
-            // A null OrgName falls back to the reference hash, so such keys only match the same
-            // instance.
-            return OrgName?.GetHashCode() ?? base.GetHashCode();
+            // Models with a null OrgId compare equal, so they share one hash.
+            return OrgId?.GetHashCode() ?? 0;
         }
     }
 }

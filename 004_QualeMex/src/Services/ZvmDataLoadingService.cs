@@ -114,14 +114,13 @@ namespace QualeMex.Services
                 var persistableSettings = settings.Value;
                 if (defaultZvmSettings.TryGetValue(zvmId, out var defaultPersistableSettings))
                 {
-                    // Equals is called on the current value, so a null alias or address here
-                    // throws.
-                    if (persistableSettings.ZvmAlias.Equals(defaultPersistableSettings.ZvmAlias))
+                    // string.Equals also compares a null alias or address.
+                    if (string.Equals(persistableSettings.ZvmAlias, defaultPersistableSettings.ZvmAlias))
                     {
                         persistableSettings.ZvmAlias = null;
                     }
 
-                    if (persistableSettings.ZvmIp.Equals(defaultPersistableSettings.ZvmIp))
+                    if (string.Equals(persistableSettings.ZvmIp, defaultPersistableSettings.ZvmIp))
                     {
                         persistableSettings.ZvmIp = null;
                     }
@@ -167,9 +166,12 @@ namespace QualeMex.Services
 
                 if (TryGetInvalidSites(sites, out KeyValuePair<string, IReadOnlyCollection<string>> invalidOrg))
                 {
-                    // Add throws if two ZORGs report invalid sites under the same organisation
-                    // name.
-                    invalidOrgZvms.Add(invalidOrg.Key, invalidOrg.Value);
+                    // Two ZORGs can report invalid sites under the same organisation name, so
+                    // their site names are merged.
+                    if (!invalidOrgZvms.TryAdd(invalidOrg.Key, invalidOrg.Value))
+                    {
+                        invalidOrgZvms[invalidOrg.Key] = invalidOrgZvms[invalidOrg.Key].Concat(invalidOrg.Value).ToArray();
+                    }
                 }
             }
 
@@ -239,15 +241,15 @@ namespace QualeMex.Services
         private bool TryGetInvalidSites(IEnumerable<ResourceApi> sites,
             out KeyValuePair<string, IReadOnlyCollection<string>> orgZvms)
         {
-            // The organisation name is taken from the first invalid site only, even if others
-            // differ.
+            // The organisation name is taken from the first invalid site. An invalid site names
+            // none (a name without an id fails ValidateZcmVersion first), so it is empty.
             var invalidSite = sites.FirstOrDefault(x => !x.IsValidSite);
             orgZvms = default;
             if (invalidSite != null)
             {
                 var invalidZvmArray = sites.Where(x => !x.IsValidSite).Select(s => s.CloudSiteName).ToArray();
                 orgZvms =
-                    new KeyValuePair<string, IReadOnlyCollection<string>>(invalidSite.OwnerVcdOrgName,
+                    new KeyValuePair<string, IReadOnlyCollection<string>>(invalidSite.OwnerVcdOrgName ?? string.Empty,
                         invalidZvmArray);
                 return true;
             }

@@ -129,7 +129,14 @@ namespace QualeMex.ViewModels
             }
 
             zvmModel.ConnectionStatus = "Pending connection";
-            bool isZvmConnected = await m_zvmConnectivityService.CheckZvmConnectionAsync(zvmModel.Ip);
+            var ip = zvmModel.Ip;
+            bool isZvmConnected = await m_zvmConnectivityService.CheckZvmConnectionAsync(ip);
+            // The IP was edited meanwhile, so the status belongs to the check of the new one.
+            if (ip != zvmModel.Ip)
+            {
+                return;
+            }
+
             if (isZvmConnected)
             {
                 zvmModel.ConnectionStatus = "Successful";
@@ -314,7 +321,7 @@ namespace QualeMex.ViewModels
 
             var pluginFile = File.ReadAllBytes(ixdavanPluginFile.FilePath);
             m_vcdApiClient.UploadUiPluginResource(IxdavanPluginId, pluginFile);
-            m_logger.Info($"Uploaded plugin file of Verion: '{_ixdavanPluginMetadata.Version}'");
+            m_logger.Info($"Uploaded plugin file of Verion: '{ixdavanPluginFile.PluginMetadata.Version}'");
         }
 
         private async Task ConfigureVcdAsync(VcdOpenApiConnectionSettings connectionSettings)
