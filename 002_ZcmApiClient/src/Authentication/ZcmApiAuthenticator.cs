@@ -45,19 +45,18 @@ internal class ZcmApiAuthenticator
 
         ValidateLoginResponse(response, ixdavanSessionHeader);
 
-        // A successful response without the header leaves the value null here and throws.
         return ixdavanSessionHeader.Value.ToString();
     }
 
     private static void ValidateLoginResponse(IRestResponse response, Parameter responseHeader)
     {
-        // Only failed responses are checked; a 401 is reported as bad credentials, and a missing
-        // header as an unreachable host or port.
+        // A failed 401 is reported as bad credentials, and a missing header, whatever the status,
+        // as an unreachable host or port.
         if (response.IsSuccessful == false)
         {
             if (response.StatusCode == HttpStatusCode.Unauthorized)
                 throw new AuthenticationException("Failed to login. make sure credentials are correct and try again.");
-            if (responseHeader?.Value == null) throw new AuthenticationException("Invalid ZCM IP or port");
         }
+        if (responseHeader?.Value == null) throw new AuthenticationException("Invalid ZCM IP or port");
     }
 }
