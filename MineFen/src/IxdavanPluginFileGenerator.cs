@@ -13,7 +13,7 @@ namespace MineFen
             try
             {
                 using var pluginFile = new ZipFile();
-                AddDirectoryToArchive(pluginFile, GetZetoPluginTemplateFolder());
+                AddDirectoryToArchive(pluginFile, GetPluginFolder());
                 pluginFile.Save(filePath);
             }
             catch (Exception ex)
@@ -48,7 +48,7 @@ namespace MineFen
         /// <summary>
         /// Same folder the template filler writes into.
         /// </summary>
-        private static string GetZetoPluginTemplateFolder()
+        private static string GetPluginFolder()
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, IxdavanPluginConsts.PluginResourcesFolder);
         }

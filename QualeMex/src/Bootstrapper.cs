@@ -44,7 +44,7 @@ namespace QualeMex
             m_container.PerRequest<ShellViewModel>();
             // The handler is attached inside Configure, so exceptions thrown before Initialize
             // reaches this line do not come here.
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnDispatcherUnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
 
             m_container.Singleton<IWindowManager, WindowManager>();
             m_container.Singleton<IEventAggregator, Caliburn.Micro.EventAggregator>();
@@ -57,7 +57,7 @@ namespace QualeMex
             m_logger.Info("Configure finished");
         }
 
-        private void OnDispatcherUnhandledException(object sender, UnhandledExceptionEventArgs args)
+        private void OnUnhandledException(object sender, UnhandledExceptionEventArgs args)
         {
             // ExceptionObject is typed as object and may not be an Exception, which is why the
             // else branch exists.

@@ -13,7 +13,7 @@ namespace QualeMex.Models
     {
         private string m_vcdIp;
         private string m_username;
-        private Visibility m_intVisibility;
+        private Visibility m_hintVisibility;
 
         public void UpdateData(VcdOpenApiConnectionSettings vcdOpenApiConnectionSettings)
         {
@@ -46,10 +46,10 @@ namespace QualeMex.Models
         [JsonProperty("HintVisibility")]
         public Visibility HintVisibility
         {
-            get => m_intVisibility;
+            get => m_hintVisibility;
             set
             {
-                m_intVisibility = value;
+                m_hintVisibility = value;
                 NotifyOfPropertyChange(nameof(HintVisibility));
             }
         }

@@ -71,7 +71,7 @@ namespace QualeMex.Services
             return new VcdOrgsToZvmResourcesMapModel(vcdOrgs);
         }
 
-        public IReadOnlyCollection<ZvmModel> GetGetZvmModels()
+        public IReadOnlyCollection<ZvmModel> GetZvmModels()
         {
             return _vcdOrgsToZvmResourcesMapModel.GetZvmResources();
         }
@@ -226,12 +226,12 @@ namespace QualeMex.Services
 
             foreach (ResourceApi resourceApi in validSites)
             {
-                ZvmModel resourceAreaManager = ConvertToResourceModel(resourceApi);
+                ZvmModel zvmModel = ConvertToResourceModel(resourceApi);
                 var orgModel = new VcdOrgModel
                     { OrgName = resourceApi.OwnerVcdOrgName, OrgId = resourceApi.OrgId };
-                if (!orgZvms.TryAdd(orgModel, new List<ZvmModel> { resourceAreaManager }))
+                if (!orgZvms.TryAdd(orgModel, new List<ZvmModel> { zvmModel }))
                 {
-                    orgZvms[orgModel].Add(resourceAreaManager);
+                    orgZvms[orgModel].Add(zvmModel);
                 }
             }
 

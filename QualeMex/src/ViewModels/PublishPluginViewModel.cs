@@ -72,7 +72,7 @@ namespace QualeMex.ViewModels
 
         private void InitializeZvmsList()
         {
-            foreach (var zvmModel in m_zvmDataLoadingService.GetGetZvmModels())
+            foreach (var zvmModel in m_zvmDataLoadingService.GetZvmModels())
             {
                 // Fire-and-forget, so the model is added to Zvms and subscribed before the check
                 // finishes; the status updates later.

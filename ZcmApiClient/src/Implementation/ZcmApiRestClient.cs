@@ -25,14 +25,14 @@ public class ZcmApiRestClient : IZcmApiRestClient
         _zcmApiAuthenticator.Authenticate();
     }
 
-    private void ConfigureRestClient(IRestClient _restClient)
+    private void ConfigureRestClient(IRestClient restClient)
     {
         // Adds a process-wide handler on every Login, so repeated logins stack handlers; it
         // accepts a certificate only when there are no policy errors.
         ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
-        _restClient.UseNewtonsoftJson();
-        _restClient.AddDefaultHeader("Accept", "application/json");
-        _restClient.AddDefaultHeader("Content-Type", "application/json");
+        restClient.UseNewtonsoftJson();
+        restClient.AddDefaultHeader("Accept", "application/json");
+        restClient.AddDefaultHeader("Content-Type", "application/json");
     }
 
     public IRestResponse<T> Delete<T>(IRestRequest restRequest)
