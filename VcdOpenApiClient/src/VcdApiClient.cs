@@ -196,7 +196,7 @@ public class VcdApiClient : IVcdApiClient
         artifactUploadRequest.AddParameter("application/zip", buffer, ParameterType.RequestBody);
         // The declared size must match the size sent in the upload spec.
         artifactUploadRequest.AddHeader("Content-Length", buffer.Length.ToString());
-        artifactUploadRequest.AddHeader("Content-Type", "application/zip");
+        artifactUploadRequest.AddHeader(Consts.ContentTypeTitle, "application/zip");
 
         _vcdOpenApiJsonRestClient.Put<object>(artifactUploadRequest);
     }

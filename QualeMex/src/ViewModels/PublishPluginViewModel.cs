@@ -365,7 +365,7 @@ namespace QualeMex.ViewModels
         private UiPluginMetadataExtended GetIxdavanPluginMetadata()
         {
             // Vendor match is exact and case-sensitive; only the first matching plugin is used.
-            return m_vcdApiClient.GetUiPlugins().FirstOrDefault(plugin => plugin.Vendor.Equals("Ixdavan"));
+            return m_vcdApiClient.GetUiPlugins().FirstOrDefault(plugin => plugin.Vendor.Equals(UiPluginMetadata.IXDAVAN_VENDOR));
         }
     }
 }

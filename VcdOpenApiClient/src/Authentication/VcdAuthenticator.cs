@@ -40,8 +40,8 @@ namespace VcdOpenApiClient.Authentication
         public void SetApiVersion(Version apiVersion)
         {
             var latestVersion = apiVersion.ToString(2);
-            _restClient.RemoveDefaultParameter("Accept");
-            _restClient.AddDefaultHeader("Accept", $"application/json;version={latestVersion}");
+            _restClient.RemoveDefaultParameter(Consts.AcceptTitle);
+            _restClient.AddDefaultHeader(Consts.AcceptTitle, $"application/json;version={latestVersion}");
         }
 
         public void Authenticate()
