@@ -44,7 +44,7 @@ namespace QualeMex
             m_container.PerRequest<ShellViewModel>();
             // The handler is attached inside Configure, so exceptions thrown before Initialize
             // reaches this line do not come here.
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
 
             m_container.Singleton<IWindowManager, WindowManager>();
             m_container.Singleton<IEventAggregator, Caliburn.Micro.EventAggregator>();
@@ -65,7 +65,7 @@ namespace QualeMex
 
             if (exception != null)
             {
-                m_logger.Error(exception, $"Unhandled Exception Message: {exception?.Message} \nInnerException: {exception?.InnerException?.Message}");
+                m_logger.Error(exception, $"Unhandled Exception Message: {exception.Message} \nInnerException: {exception.InnerException?.Message}");
 
                 MessageBox.Show(exception.Message);
             }

@@ -15,7 +15,7 @@ namespace QualeMex.Services
 {
     internal class IxdavanPluginFileSaver
     {
-        private readonly MineFen.IxdavanPluginFileGenerator m_ixdavanPluginFileGenerator;
+        private readonly IxdavanPluginFileGenerator m_ixdavanPluginFileGenerator;
         private readonly string m_appDir = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly Logger m_logger = LogManager.GetCurrentClassLogger();
 

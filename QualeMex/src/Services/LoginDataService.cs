@@ -31,8 +31,7 @@ namespace QualeMex.Services
             {
                 // A file that exists but holds invalid JSON makes JsonConvert throw instead of
                 // returning null.
-                var zcmApiConnectionSettings = JsonConvert.DeserializeObject<ZcmApiConnectionSettings>(File.ReadAllText(_zcmSettingsFilePath));
-                return zcmApiConnectionSettings;
+                return JsonConvert.DeserializeObject<ZcmApiConnectionSettings>(File.ReadAllText(_zcmSettingsFilePath));
             }
 
             return null;
@@ -42,8 +41,7 @@ namespace QualeMex.Services
         {
             if (File.Exists(_vcdSettingsFilePath))
             {
-                var pageSettings = JsonConvert.DeserializeObject<PublishPluginPageSettings>(File.ReadAllText(_vcdSettingsFilePath));
-                return pageSettings;
+                return JsonConvert.DeserializeObject<PublishPluginPageSettings>(File.ReadAllText(_vcdSettingsFilePath));
             }
 
             return null;

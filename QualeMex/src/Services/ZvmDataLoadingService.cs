@@ -277,11 +277,6 @@ namespace QualeMex.Services
             // A missing port setting still yields a bare colon suffix.
             string defaultPort = ":" + ConfigurationManager.AppSettings["ZsspDefaultPort"];
 
-            if (!string.IsNullOrEmpty(cloudSite.HostName))
-            {
-                cloudSite.HostName = cloudSite.HostName;
-            }
-
             if (!string.IsNullOrEmpty(cloudSite.ExternalHostName))
             {
                 cloudSite.HostName = cloudSite.ExternalHostName;

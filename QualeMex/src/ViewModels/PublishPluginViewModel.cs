@@ -62,8 +62,7 @@ namespace QualeMex.ViewModels
             m_vcdApiClient = vcdApiClient;
             m_eventAggregator = eventAggregator;
             m_zvmDataLoadingService = new ZvmDataLoadingService(zcmApiClient, persistanceSettingsService);
-            var ixdavanPluginFileGenerator = new IxdavanPluginFileGenerator();
-            m_ixdavanPluginFileSaver = new IxdavanPluginFileSaver(ixdavanPluginFileGenerator);
+            m_ixdavanPluginFileSaver = new IxdavanPluginFileSaver(new IxdavanPluginFileGenerator());
             m_vcdAmqpExtensionService = new VcdAmqpExtensionService(vcdApiClient);
             m_vcdMqttExtensionService = new VcdMqttExtensionService(vcdApiClient);
             m_zvmConnectivityService = new ZvmConnectivityService();
@@ -121,7 +120,7 @@ namespace QualeMex.ViewModels
         {
             // The IP is checked as the host of an https URL, so anything that can't form one is
             // rejected before a network call.
-            bool isUrlCorrect = System.Uri.IsWellFormedUriString($"https://{zvmModel.Ip}", UriKind.Absolute);
+            bool isUrlCorrect = Uri.IsWellFormedUriString($"https://{zvmModel.Ip}", UriKind.Absolute);
             if (!isUrlCorrect)
             {
                 zvmModel.ConnectionStatus = "Incorrect URL format";

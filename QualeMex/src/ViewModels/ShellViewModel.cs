@@ -58,7 +58,7 @@ namespace QualeMex.ViewModels
             return ActivateItemAsync(new PublishPluginViewModel(m_zcmApiClient, m_vcdApiClient, m_eventAggregator, m_persistanceSettingsService), cancellationToken);
         }
 
-        public Task HandleAsync(ViewModels.StatusChangedMessage message, CancellationToken cancellationToken)
+        public Task HandleAsync(StatusChangedMessage message, CancellationToken cancellationToken)
         {
             Status = message.Status;
             return Task.CompletedTask;
